@@ -8,7 +8,6 @@ static class Program
         // Must run before any form is created so the project's default font and visual styles
         // apply to MainForm.
         ApplicationConfiguration.Initialize();
-        System.Windows.Forms.Application.SetHighDpiMode(System.Windows.Forms.HighDpiMode.SystemAware);
         System.Windows.Forms.Application.Run(new MainForm());
     }
 }

@@ -300,7 +300,9 @@ public class MonitorEngine
             // cancelled.
             cts.CancelAfter(TimeSpan.FromSeconds(5));
 
-            await client.ConnectAsync(host, port, cts.Token);
+            // ConnectAsync takes no token here, so cancelling closes the client and ends the attempt.
+            using var closeOnCancel = cts.Token.Register(client.Close);
+            await client.ConnectAsync(host, port);
             return (true, $"Port {port} open");
         }
         catch (Exception ex)
