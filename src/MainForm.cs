@@ -621,11 +621,11 @@ public class MainForm : Form
         if (InvokeRequired) { Invoke(() => OnLogEntry(line)); return; }
 
         var color = DarkTheme.TextPrimary;
-        // The first tag found wins, checked in the order ERROR, WARN, INFO, DEBUG. Untagged lines
-        // keep the primary colour.
+        // The first tag found wins, checked in the order ERROR, WARN, INFO, DEBUG, each as
+        // LogService pads it to five characters. Untagged lines keep the primary colour.
         if (line.Contains("[ERROR]")) color = DarkTheme.LogError;
-        else if (line.Contains("[WARN]")) color = DarkTheme.LogWarn;
-        else if (line.Contains("[INFO]")) color = DarkTheme.LogInfo;
+        else if (line.Contains("[WARN ]")) color = DarkTheme.LogWarn;
+        else if (line.Contains("[INFO ]")) color = DarkTheme.LogInfo;
         else if (line.Contains("[DEBUG]")) color = DarkTheme.LogDebug;
 
         // Only the appended line is coloured. The selection starts at the old text length and

@@ -44,7 +44,9 @@ public class MainFormTests : IDisposable
         var tabs = Private.Get<TabControl>(form, "tabControl").TabPages.Cast<TabPage>().Select(p => p.Text);
         Assert.Equal(new[] { "Monitor", "Configuración", "Registros", "Ayuda" }, tabs);
         Assert.Contains("Ayuda y Documentación", Private.Get<RichTextBox>(form, "rtbHelp").Text);
-        Assert.Contains("IPMonitor started.", Private.Get<RichTextBox>(form, "rtbLog").Text);
+        var log = Private.Get<RichTextBox>(form, "rtbLog");
+        log.Select(log.Text.IndexOf("IPMonitor started."), 5);
+        Assert.Equal(DarkTheme.LogInfo, log.SelectionColor);
         var logFile = Path.Combine(BaseDir, "logs", $"log_{DateTime.Now:yyyy-MM-dd}.txt");
         Assert.Contains("Periodo de prueba: 30 dias restantes", File.ReadAllText(logFile));
     }
