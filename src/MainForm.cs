@@ -323,6 +323,9 @@ public class MainForm : Form
 
         row.DefaultCellStyle.BackColor = bg;
         row.DefaultCellStyle.ForeColor = DarkTheme.TextPrimary;
+        // Mono does not repaint a row when only its style changes, so cells whose value stayed
+        // the same, and the indicator dot, are repainted here.
+        dgvTargets.InvalidateRow(row.Index);
     }
 
     /// <summary>
