@@ -69,6 +69,7 @@ public class MainForm : Form
     private ComboBox cboLanguage = null!;
     private CheckBox chkMinimizeToTray = null!, chkStartMinimized = null!, chkAutoStartMonitoring = null!, chkDarkMode = null!;
     private Button btnSaveSettings = null!;
+    private Button btnTestEmail = null!, btnTg = null!, btnSms = null!, btnActivated = null!, btnRegister = null!;
 
     // Logs tab
     private RichTextBox rtbLog = null!;
@@ -218,6 +219,8 @@ public class MainForm : Form
         btnDelete.Text   = es ? "Eliminar"         : "Delete";
         btnStartAll.Text = es ? "Iniciar Todo"     : "Start All";
         btnStopAll.Text  = es ? "Detener Todo"     : "Stop All";
+        btnActivated.Text = es ? "Activar licencia" : "Activate Licence";
+        btnRegister.Text = es ? "Registrar"        : "Register";
 
         // Column headers
         dgvTargets.Columns["colName"].HeaderText      = es ? "Nombre"            : "Name";
@@ -241,6 +244,8 @@ public class MainForm : Form
         lblEmailPass.Text    = es ? "Contraseña:"              : "Password:";
         lblEmailFrom.Text    = es ? "Remitente:"               : "From Address:";
         lblEmailTo.Text      = es ? "Destinatario:"            : "To Address:";
+        lblEmailSubject.Text = es ? "Asunto:"                  : "Subject:";
+        btnTestEmail.Text    = es ? "Probar Email"             : "Test Email";
         chkEmailSsl.Text     = es ? "Usar SSL"                 : "Use SSL";
         chkEmailEnabled.Text = es ? "Habilitar Correo"         : "Enable Email";
 
@@ -248,6 +253,7 @@ public class MainForm : Form
         lblTgToken.Text    = es ? "Token del Bot:" : "Bot Token:";
         lblTgChatId.Text   = es ? "Chat ID:"    : "Chat ID:";
         chkTgEnabled.Text  = es ? "Habilitar Telegram" : "Enable Telegram";
+        btnTg.Text         = es ? "Probar Telegram" : "Test Telegram";
 
         grpSms.Text       = es ? "SMS / WhatsApp (Gateway HTTP)" : "SMS / WhatsApp (HTTP Gateway)";
         lblSmsUrl.Text    = es ? "URL de la API:"  : "API URL:";
@@ -255,6 +261,7 @@ public class MainForm : Form
         lblSmsFrom.Text   = es ? "Número Origen:"  : "From Number:";
         lblSmsTo.Text     = es ? "Número Destino:" : "To Number:";
         chkSmsEnabled.Text = es ? "Habilitar SMS/WhatsApp" : "Enable SMS/WhatsApp";
+        btnSms.Text       = es ? "Probar SMS"      : "Test SMS";
 
         grpGeneral.Text            = es ? "General"                    : "General";
         lblLanguage.Text           = es ? "Idioma:"                    : "Language:";
@@ -1404,9 +1411,9 @@ public class MainForm : Form
         btnDelete.Text   = "Eliminar";   btnDelete.Size   = new Size(90, 30); btnDelete.Click   += btnDelete_Click;
         btnStartAll.Text = "Iniciar Todo"; btnStartAll.Size = new Size(100, 30); btnStartAll.Click += btnStartAll_Click;
         btnStopAll.Text  = "Detener Todo"; btnStopAll.Size  = new Size(100, 30); btnStopAll.Click  += btnStopAll_Click;
-        var btnActivated = new Button { Text = "Activar licencia", Size = new Size(110, 30) };
+        btnActivated = new Button { Text = "Activar licencia", Size = new Size(110, 30) };
         btnActivated.Click += (s, e) => ShowActivationDialog();
-        var btnRegister = new Button { Text = "Registrar", Size = new Size(90, 30) };
+        btnRegister = new Button { Text = "Registrar", Size = new Size(90, 30) };
         btnRegister.Click += (s, e) => ShowRegistrationDialog();
         DarkTheme.StyleButton(btnAdd,      isAccent: false);
         DarkTheme.StyleButton(btnEdit,     isAccent: false);
@@ -1575,7 +1582,7 @@ public class MainForm : Form
         chkEmailEnabled.AutoSize = true;
         chkEmailEnabled.BackColor = Color.Transparent;
         chkEmailEnabled.ForeColor = DarkTheme.Accent;
-        var btnTestEmail = new Button { Text = "Probar Email", Location = new Point(tx + 80, y - 2), Size = new Size(100, 24) };
+        btnTestEmail = new Button { Text = "Probar Email", Location = new Point(tx + 80, y - 2), Size = new Size(100, 24) };
         btnTestEmail.FlatStyle = FlatStyle.Flat;
         btnTestEmail.BackColor = DarkTheme.BgButton;
         btnTestEmail.ForeColor = DarkTheme.TextPrimary;
@@ -1603,7 +1610,7 @@ public class MainForm : Form
         chkTgEnabled.ForeColor = DarkTheme.Accent;
         chkTgEnabled.FlatStyle = FlatStyle.Flat;
         grpTelegram.Controls.Add(chkTgEnabled);
-        var btnTg = new Button { Text = "Probar Telegram", Location = new Point(tx + 100, y), Size = new Size(120, 26) };
+        btnTg = new Button { Text = "Probar Telegram", Location = new Point(tx + 100, y), Size = new Size(120, 26) };
         btnTg.FlatStyle = FlatStyle.Flat;
         btnTg.BackColor = DarkTheme.BgButton;
         btnTg.ForeColor = DarkTheme.TextPrimary;
@@ -1633,7 +1640,7 @@ public class MainForm : Form
         chkSmsEnabled.ForeColor = DarkTheme.Accent;
         chkSmsEnabled.FlatStyle = FlatStyle.Flat;
         grpSms.Controls.Add(chkSmsEnabled);
-        var btnSms = new Button { Text = "Probar SMS", Location = new Point(tx + 100, y), Size = new Size(100, 26) };
+        btnSms = new Button { Text = "Probar SMS", Location = new Point(tx + 100, y), Size = new Size(100, 26) };
         btnSms.FlatStyle = FlatStyle.Flat;
         btnSms.BackColor = DarkTheme.BgButton;
         btnSms.ForeColor = DarkTheme.TextPrimary;

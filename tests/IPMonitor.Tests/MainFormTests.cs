@@ -65,6 +65,8 @@ public class MainFormTests : IDisposable
 
         Assert.Equal("Settings", Private.Get<TabPage>(form, "tabSettings").Text);
         Assert.Equal("Save Settings", Private.Get<Button>(form, "btnSaveSettings").Text);
+        Assert.Equal("Subject:", Private.Get<Label>(form, "lblEmailSubject").Text);
+        Assert.Equal("Test Email", Private.Get<Button>(form, "btnTestEmail").Text);
         Assert.Equal("smtp.local", Private.Get<TextBox>(form, "txtEmailServer").Text);
         Assert.Equal(2525, Private.Get<NumericUpDown>(form, "numEmailPort").Value);
         Assert.Equal(Color.FromArgb(238, 238, 245), form.BackColor);
